@@ -34,18 +34,27 @@ namespace Test
             // to start, stop, and perform actions on all your browsers.
             Manager manager = new Manager(settings);
 
-            // Start the manager.
-            manager.Start();
+            try
+            {
+                // Start the manager.
+                manager.Start();
 
-            // Launch a new browser instance and navigate to Silverlight test harness
-            manager.LaunchNewBrowser();
-            manager.ActiveBrowser.NavigateTo("http://localhost:1326/SilverlightApplicationWithSaveDialogTestPage.aspx");
+                // Launch a new browser instance and navigate to Silverlight test harness
+                manager.LaunchNewBrowser();
+                manager.ActiveBrowser.NavigateTo("http://localhost:1326/SilverlightApplicationWithSaveDialogTestPage.aspx");
 
-            // Leave unexpected dialogs unhandled.
-            manager.Settings.UnexpectedDialogAction = UnexpectedDialogAction.DoNotHandle;
-            // The dialog monitor must be running before the button is clicked, or the save dialog
-            // it raises has nothing to handle it.
-            manager.DialogMonitor.Start();
+                // Leave unexpected dialogs unhandled.
+                manager.Settings.UnexpectedDialogAction = UnexpectedDialogAction.DoNotHandle;
+                // The dialog monitor must be running before the button is clicked, or the save dialog
+                // it raises has nothing to handle it.
+                manager.DialogMonitor.Start();
+            }
+            catch
+            {
+                // The caller never gets the manager, so close its browser here.
+                manager.Dispose();
+                throw;
+            }
 
             return manager;
         }
